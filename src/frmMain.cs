@@ -71,7 +71,7 @@ namespace BZRebuildDevLauncher
 
     public partial class frmMain : Form
     {
-        const string WebRoot = "http://downloads.example/Battlezone/BZRDL";
+        string WebRoot = Properties.Settings.Default.WebRoot;
 
         String LocalDir;
         String DataDir;

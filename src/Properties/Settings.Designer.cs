@@ -12,5 +12,14 @@ namespace BZRebuildDevLauncher.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://downloads.example/Battlezone/BZRDL")]
+        public string WebRoot {
+            get {
+                return ((string)(this["WebRoot"]));
+            }
+        }
     }
 }
