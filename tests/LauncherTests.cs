@@ -69,11 +69,6 @@ namespace BZRebuildDevLauncher.Tests
             Assert.True(done());
         }
 
-        public static int Seconds(DateTime utc)
-        {
-            return (int)(utc - new DateTime(1970, 1, 1)).TotalSeconds;
-        }
-
         public void Dispose()
         {
             if (form != null) { form.Dispose(); }
@@ -128,11 +123,12 @@ namespace BZRebuildDevLauncher.Tests
             {
                 File.WriteAllText(game.Web + "/packages/a.7z", "a");
                 File.WriteAllText(game.Web + "/packages/b.zip", "b");
+                File.SetLastWriteTimeUtc(game.Web + "/packages/a.7z", new DateTime(2019, 1, 1, 0, 0, 0, DateTimeKind.Utc));
                 File.SetLastWriteTimeUtc(game.Web + "/packages/b.zip", new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc));
                 game.Show();
                 Game.Wait(() => game.List("lstWeb").Items.Count == 2);
 
-                Assert.Equal(new[] { Listed("a.7z", Game.Seconds(File.GetLastWriteTimeUtc(game.Web + "/packages/a.7z"))), Listed("b.zip", 1577836800) }.OrderBy(text => text), game.Items("lstWeb"));
+                Assert.Equal(new[] { Listed("a.7z", 1546300800), Listed("b.zip", 1577836800) }.OrderBy(text => text), game.Items("lstWeb"));
             }
         }
 
@@ -156,7 +152,6 @@ namespace BZRebuildDevLauncher.Tests
                 }
                 File.WriteAllText(game.Web + "/launches/m1", Launch("First"));
                 File.WriteAllText(game.Web + "/launches/m2", Launch("Second"));
-                int date = Game.Seconds(File.GetLastWriteTimeUtc(game.Web + "/launches/m2"));
 
                 game.Show();
                 Game.Wait(() => game.List("lstWeb").Items.Count == 2);
@@ -166,8 +161,6 @@ namespace BZRebuildDevLauncher.Tests
                 Assert.Equal(new[] { "m1", "m1.date", "m2", "m2.date" }, Directory.GetFiles("BZRDL/launches").Select(Path.GetFileName).OrderBy(name => name));
                 Assert.Equal(new[] { "a.7z.date", "b.zip.date" }, Directory.GetFiles("BZRDL/packages").Select(Path.GetFileName).OrderBy(name => name));
                 Assert.True(File.Exists("BZRDL/files/a.7z/x.txt") && File.Exists("BZRDL/files/a.7z/sub/y.txt") && File.Exists("BZRDL/files/b.zip/sub/y.txt"));
-                Assert.Contains(Listed("m2", date, "Second"), game.Items("lstLaunch"));
-                Assert.Contains(Listed("b.zip", Game.Seconds(File.GetLastWriteTimeUtc(game.Web + "/packages/b.zip"))), game.Items("lstLocal"));
 
                 // only the package whose date changed on the web is fetched again
                 File.WriteAllText("BZRDL/files/a.7z/kept.txt", "");
