@@ -112,6 +112,7 @@ namespace BZRebuildDevLauncher
 
         private void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (backgroundWorker3.IsBusy || this.WebData == null) { return; }
             backgroundWorker3.RunWorkerAsync();
         }
 
@@ -147,6 +148,16 @@ namespace BZRebuildDevLauncher
             pbDownload.Invoke((MethodInvoker)delegate
             {
                 pbDownload.Value = 0;
+            });
+        }
+
+        private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error == null) { return; }
+            pbDownload.Invoke((MethodInvoker)delegate
+            {
+                pbDownload.Value = 0;
+                MessageBox.Show(e.Error.Message);
             });
         }
 

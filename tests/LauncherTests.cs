@@ -60,6 +60,11 @@ namespace BZRebuildDevLauncher.Tests
             ((Button)form.Controls[name]).PerformClick();
         }
 
+        public int Progress()
+        {
+            return ((ProgressBar)form.Controls["pbDownload"]).Value;
+        }
+
         public static void Wait(Func<bool> done)
         {
             for (DateTime until = DateTime.Now.AddSeconds(30); !done() && DateTime.Now < until; Thread.Sleep(20))
@@ -129,6 +134,17 @@ namespace BZRebuildDevLauncher.Tests
                 Game.Wait(() => game.List("lstWeb").Items.Count == 2);
 
                 Assert.Equal(new[] { Listed("a.7z", 1546300800), Listed("b.zip", 1577836800) }.OrderBy(text => text), game.Items("lstWeb"));
+
+                // a failed fetch is shown in a message box and empties the progress bar
+                bool shown = false;
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    timer.Tick += (sender, e) => { foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList()) { shown = true; dialog.Close(); } };
+                    timer.Start();
+                    Properties.Settings.Default["WebRoot"] += "/missing";
+                    game.Show();
+                    Game.Wait(() => shown && game.Progress() == 0);
+                }
             }
         }
 
@@ -155,6 +171,7 @@ namespace BZRebuildDevLauncher.Tests
 
                 game.Show();
                 Game.Wait(() => game.List("lstWeb").Items.Count == 2);
+                game.Click("btnUpdate");
                 game.Click("btnUpdate");
                 Game.Wait(() => game.List("lstLocal").Items.Count == 2 && game.List("lstLaunch").Items.Count == 2);
 
