@@ -172,6 +172,7 @@ namespace BZRebuildDevLauncher.Tests
                 game.Show();
                 Game.Wait(() => game.List("lstWeb").Items.Count == 2);
                 game.Click("btnUpdate");
+                // a second click while the update runs is ignored
                 game.Click("btnUpdate");
                 Game.Wait(() => game.List("lstLocal").Items.Count == 2 && game.List("lstLaunch").Items.Count == 2);
 
